@@ -372,7 +372,7 @@ public class PauseQuit : MonoBehaviour {
 	/// </summary>
 	void Text(string text, float indent = 0f) {
 		
-		MyGUI.Label( new Rect( 20 + indent, textYPos, Screen.width, 30), text, MyGUI.GetMainStyle());
+		MyGUI.Label( new Rect( 20 + indent, textYPos, Screen.width, 30), text, MyGUI.GetMainStyle(1f));
 		
 		TextNewLine ();
 		

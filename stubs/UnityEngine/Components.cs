@@ -52,17 +52,18 @@ namespace UnityEngine {
 			Vector3 p = transform.position + velocity * dt;
 			if (p.y > 0) {
 				onFloor = false;
-			} else {
-				Vector3 impact = velocity;
+			} else if (onFloor) {
+				// Resting on the floor: it may slide or lift off, not sink.
 				p.y = 0;
+				velocity.y = Mathf.Max(0, velocity.y);
+			} else {
+				onFloor = true;
+				p.y = 0;
+				Collision hit = new Collision { relativeVelocity = velocity };
+				hit.contacts = new ContactPoint[] { new ContactPoint { point = p, normal = Vector3.up } };
 				velocity = Vector3.zero;
-				if (!onFloor) {
-					onFloor = true;
-					Collision hit = new Collision { relativeVelocity = impact };
-					hit.contacts = new ContactPoint[] { new ContactPoint { point = p, normal = Vector3.up } };
-					transform.position = p;
-					gameObject.SendMessage("OnCollisionEnter", hit);
-				}
+				transform.position = p;
+				gameObject.SendMessage("OnCollisionEnter", hit);
 			}
 			transform.position = p;
 		}

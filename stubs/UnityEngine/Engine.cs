@@ -143,7 +143,7 @@ namespace UnityEngine {
 		static void Remove(Object o) {
 			o.destroyed = true;
 			GameObject g = o as GameObject;
-			if (g != null) {
+			if (!ReferenceEquals(g, null)) {
 				foreach (Component c in g.components)
 					c.destroyed = true;
 				foreach (Transform child in g.transform.children)

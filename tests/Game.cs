@@ -43,12 +43,15 @@ static class Game {
 	}
 
 	/// <summary>
-	/// Plays frame by frame until done holds, at most frames of them; true if it came to hold.
+	/// Plays frame by frame, holding inputs, until done holds after one, at most frames of them.
 	/// </summary>
-	public static bool Until(this Scene scene, Func<bool> done, int frames = 1000) {
-		for (int i = 0; i < frames && !done(); i++)
-			scene.Play("1");
-		return done();
+	public static bool Until(this Scene scene, Func<bool> done, int frames = 1000, string inputs = "") {
+		for (int i = 0; i < frames; i++) {
+			scene.Play("1" + inputs);
+			if (done())
+				return true;
+		}
+		return false;
 	}
 
 	public static string Output(Action play) {

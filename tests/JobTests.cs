@@ -190,6 +190,10 @@ public class JobTests {
 		Assert.Equal(0.5, Game.Text("Lost: 0").color.a, 1);
 		scene.RunTo(7.1f);
 		Assert.Equal(1, Game.Text("Saved: 0").color.a);
+		// Each HUD line has a black shadow one pixel down and right.
+		GUI.Drawn shadow = GUI.drawn.First(d => d.text == "Saved: 0");
+		Assert.Equal(new Rect(11, 11, 300, 30), shadow.rect);
+		Assert.Equal(Color.black, shadow.color);
 		Assert.Contains("Remaining: " + Game.People().Count, Game.Texts());
 	}
 

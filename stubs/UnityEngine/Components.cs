@@ -220,19 +220,17 @@ namespace UnityEngine {
 					speeds[i] = 1;
 			}
 			for (int i = 0; i < clips.Length; i++)
-				yield return new AnimationState(speeds, i, clips[i]);
+				yield return new AnimationState(speeds, i);
 		}
 	}
 
 	public class AnimationState {
 		float[] speeds;
 		int index;
-		public readonly string name;
 
-		internal AnimationState(float[] speeds, int index, string name) {
+		internal AnimationState(float[] speeds, int index) {
 			this.speeds = speeds;
 			this.index = index;
-			this.name = name;
 		}
 
 		public float speed {
@@ -308,7 +306,7 @@ namespace UnityEngine {
 		public static Color color = Color.white;
 
 		public static void Label(Rect position, string text, GUIStyle style) {
-			drawn.Add(new Drawn { text = text, rect = position, color = color * style.normal.textColor });
+			drawn.Add(new Drawn { text = text, rect = position, color = Color.Tint(color, style.normal.textColor) });
 		}
 
 		public static bool Button(Rect position, string text, GUIStyle style) {

@@ -249,12 +249,10 @@ namespace UnityEngine {
 		/// </summary>
 		public static Camera main {
 			get {
-				cameras.RemoveAll(c => c.destroyed);
-				return cameras.Find(c => c.enabled && c.gameObject.tag == "MainCamera" && c.gameObject.InScene && c.gameObject.active);
+				Engine.cameras.RemoveAll(c => c.destroyed);
+				return Engine.cameras.Find(c => c.enabled && c.gameObject.tag == "MainCamera" && c.gameObject.InScene && c.gameObject.active);
 			}
 		}
-
-		static List<Camera> cameras { get { return Engine.cameras; } }
 
 		/// <summary>
 		/// x and y in 0..1 across the screen and z the distance in front, for a 60 degree view.

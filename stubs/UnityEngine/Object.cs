@@ -37,12 +37,7 @@ namespace UnityEngine {
 		}
 
 		public static Object FindObjectOfType(Type type) {
-			foreach (GameObject g in Engine.objects)
-				if (g.InScene && g.active)
-					foreach (Component c in g.components)
-						if (type.IsInstanceOfType(c))
-							return c;
-			return null;
+			return Engine.All<Component>().Find(c => type.IsInstanceOfType(c));
 		}
 
 		/// <summary>

@@ -50,6 +50,7 @@ namespace UnityEngine {
 			velocity = velocity + (push * (1 / mass) + (useGravity ? new Vector3(0, -9.81f, 0) : Vector3.zero)) * dt;
 			velocity = velocity * Mathf.Max(0, 1 - drag * dt);
 			Vector3 p = transform.position + velocity * dt;
+			Collision hit = null;
 			if (p.y > 0) {
 				onFloor = false;
 			} else if (onFloor) {
@@ -59,13 +60,13 @@ namespace UnityEngine {
 			} else {
 				onFloor = true;
 				p.y = 0;
-				Collision hit = new Collision { relativeVelocity = velocity };
+				hit = new Collision { relativeVelocity = velocity };
 				hit.contacts = new ContactPoint[] { new ContactPoint { point = p, normal = Vector3.up } };
 				velocity = Vector3.zero;
-				transform.position = p;
-				gameObject.SendMessage("OnCollisionEnter", hit);
 			}
 			transform.position = p;
+			if (hit != null)
+				gameObject.SendMessage("OnCollisionEnter", hit);
 		}
 	}
 

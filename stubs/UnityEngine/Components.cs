@@ -7,7 +7,8 @@ using System.Collections.Generic;
 namespace UnityEngine {
 
 	/// <summary>
-	/// Plain physics: forces and gravity move the body each step, and a floor at y = 0 stops it.
+	/// Plain physics: forces and gravity move the body each step, and a floor at y = 0 stops it. A
+	/// body that begins at rest on a collider's box stands there while the collider is active.
 	/// </summary>
 	public class Rigidbody : Component {
 		public Vector3 velocity;
@@ -21,6 +22,8 @@ namespace UnityEngine {
 		public float sleepAngularVelocity = 0.14f;
 		[NonSerialized] Vector3 force;
 		[NonSerialized] bool onFloor;
+		[NonSerialized] bool begun;
+		[NonSerialized] Collider standsOn;
 
 		public void AddForce(Vector3 f) {
 			force = force + f;
@@ -47,6 +50,16 @@ namespace UnityEngine {
 			force = Vector3.zero;
 			if (isKinematic)
 				return;
+			if (!begun) {
+				begun = true;
+				if (velocity.sqrMagnitude == 0)
+					standsOn = Collider.Under(transform.position);
+			}
+			if (standsOn != null) {
+				if (standsOn.gameObject.InScene && standsOn.gameObject.active)
+					return;
+				standsOn = null;
+			}
 			velocity = velocity + (push * (1 / mass) + (useGravity ? new Vector3(0, -9.81f, 0) : Vector3.zero)) * dt;
 			velocity = velocity * Mathf.Max(0, 1 - drag * dt);
 			Vector3 p = transform.position + velocity * dt;
@@ -70,7 +83,30 @@ namespace UnityEngine {
 		}
 	}
 
+	/// <summary>
+	/// An upright box of the given size around its position.
+	/// </summary>
 	public class Collider : Component {
+		/// <summary>
+		/// Host side.
+		/// </summary>
+		public Vector3 size;
+
+		/// <summary>
+		/// The active collider whose box top lies under the point, less than 1 m below it: a
+		/// body is a point at its middle.
+		/// </summary>
+		internal static Collider Under(Vector3 point) {
+			Engine.colliders.RemoveAll(c => c.destroyed);
+			foreach (Collider c in Engine.colliders) {
+				Vector3 centre = c.transform.position;
+				float above = point.y - (centre.y + c.size.y / 2);
+				if (above >= 0 && above < 1 && Mathf.Abs(point.x - centre.x) <= c.size.x / 2
+						&& Mathf.Abs(point.z - centre.z) <= c.size.z / 2 && c.gameObject.InScene && c.gameObject.active)
+					return c;
+			}
+			return null;
+		}
 	}
 
 	public class Collision {

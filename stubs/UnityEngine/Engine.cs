@@ -17,6 +17,7 @@ namespace UnityEngine {
 		static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static List<Rigidbody> bodies = new List<Rigidbody>();
 		internal static List<Camera> cameras = new List<Camera>();
+		internal static List<Collider> colliders = new List<Collider>();
 		static List<Routine> routines = new List<Routine>();
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static int frame;
@@ -35,6 +36,8 @@ namespace UnityEngine {
 				bodies.Add((Rigidbody)c);
 			if (c is Camera)
 				cameras.Add((Camera)c);
+			if (c is Collider)
+				colliders.Add((Collider)c);
 		}
 
 		/// <summary>
@@ -162,6 +165,7 @@ namespace UnityEngine {
 			behaviours.Clear();
 			bodies.Clear();
 			cameras.Clear();
+			colliders.Clear();
 			routines.Clear();
 			destroyQueue.Clear();
 			Time.now = 0;

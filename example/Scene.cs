@@ -91,6 +91,7 @@ public class Scene {
 		GameObject cube = Prefab("cube");
 		cube.AddComponent<MeshFilter>().sharedMesh = cubeMesh;
 		cube.AddComponent<MeshRenderer>();
+		cube.AddComponent<Collider>().size = new Vector3(4, 4, 4);
 		city.cube1 = cube.transform;
 
 		GameObject rubble = Prefab("rubble");
@@ -100,8 +101,7 @@ public class Scene {
 
 		GameObject person = Prefab("person");
 		person.tag = "civilian";
-		// Kinematic: the stand-in has no ledges to hold a person up.
-		person.AddComponent<Rigidbody>().isKinematic = true;
+		person.AddComponent<Rigidbody>();
 		Person p = person.AddComponent<Person>();
 		p.blip = Asset<AudioClip>("Blip");
 		p.defaultColor = new Color(0.3f, 1, 0.3f, 0.5f);

@@ -1,5 +1,6 @@
-// One short test a job of shared/JOBS.md, played through the example's scene.
+// One short test a job of the game, played through the example's scene.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -163,7 +164,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void ANearPersonIsBeamedAndRescueSavesThem() {
+	public void ANearPersonIsBeamedAndRescueSavesThemAndThoseLeftOnACollapsingBuildingFallAndDie() {
 		Scene scene = Game.Started();
 		scene.RunTo(1);
 		Person p = Game.People()[0];
@@ -176,9 +177,21 @@ public class JobTests {
 		Assert.Contains("Teleport", AudioSource.played);
 		Assert.True(p.WasSaved());
 		Assert.True(p.myModel == null);
-		scene.RunTo(5.5f);
+
+		scene.Play("1, q, l");
+		scene.Play("1");
+		List<Person> left = Game.People().FindAll(q => q.IsActive() && q.AtRisk());
+		Dictionary<Person, Vector3> standing = Game.People().Where(q => q.IsActive() && !q.AtRisk())
+			.ToDictionary(q => q, q => q.transform.position);
+		Assert.NotEmpty(left);
+		Assert.True(scene.Until(() => left.All(q => !q.IsActive()), 500));
+		scene.RunTo(Math.Max(Time.time, 7));
+		Assert.DoesNotContain(left, q => q.WasSaved());
 		Assert.Contains("Saved: 1", Game.Texts());
-		Assert.Contains("Remaining: " + (people - 1), Game.Texts());
+		Assert.Contains("Lost: " + left.Count, Game.Texts());
+		Assert.Contains("Remaining: " + (people - 1 - left.Count), Game.Texts());
+		Assert.All(standing, s => Assert.Equal(s.Value, s.Key.transform.position));
+		Assert.True(standing.Keys.All(q => q.IsActive()));
 	}
 
 	[Fact]

@@ -74,6 +74,13 @@ static class Game {
 		return GUI.drawn.LastOrDefault(d => d.text == text);
 	}
 
+	/// <summary>
+	/// The label drawn in the last frame where PauseQuit draws the title; null where none was.
+	/// </summary>
+	public static GUI.Drawn Title() {
+		return GUI.drawn.LastOrDefault(d => d.text != null && d.rect.Equals(new Rect(0, Screen.height / 6, Screen.width, 70)));
+	}
+
 	public static List<GUI.Drawn> Icons(string texture) {
 		return GUI.drawn.Where(d => d.texture == texture).ToList();
 	}

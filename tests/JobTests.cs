@@ -11,18 +11,19 @@ public class JobTests {
 	[Fact]
 	public void MenusShowAtLaunchStartPlaysTheTitleFadesAndEscapePauses() {
 		Scene scene = Game.Launch();
-		Assert.Equal(new[] { "CATASTROPHE", "Start", "Instructions", "Credits", "Quit" }, Game.Texts().Distinct());
+		Assert.NotNull(Game.Title());
+		Assert.Equal(new[] { Game.Title().text, "Start", "Instructions", "Credits", "Quit" }, Game.Texts().Distinct());
 		float launched = Time.time;
 		scene.Play("10");
 		Assert.Equal(launched, Time.time);
 
 		scene.Play("1, Start");
 		scene.RunTo(2.9f);
-		Assert.Equal(1, Game.Text("CATASTROPHE").color.a);
+		Assert.Equal(1, Game.Title().color.a);
 		scene.RunTo(4.5f);
-		Assert.Equal(0.5, Game.Text("CATASTROPHE").color.a, 1);
+		Assert.Equal(0.5, Game.Title().color.a, 1);
 		scene.RunTo(6.1f);
-		Assert.DoesNotContain("CATASTROPHE", Game.Texts());
+		Assert.Null(Game.Title());
 
 		scene.Play("1, escape");
 		Assert.Contains("PAUSED", Game.Texts());

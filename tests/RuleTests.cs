@@ -145,14 +145,14 @@ public class RuleTests {
 		Assert.Contains("Person tried to die twice?", Game.Output(() => Game.Hit(first, 6)));
 		scene.Play("1");
 		Assert.Contains("Lost: 1", Game.Texts());
-		Assert.DoesNotContain("CATASTROPHE", Game.Texts());
+		Assert.Null(Game.Title());
 
 		foreach (Person p in Game.People())
 			if (p.IsActive())
 				Game.Hit(p, 6);
 		Assert.True(scene.ship.IsGameOver());
 		scene.Play("75");
-		Assert.Equal(0.5, Game.Text("CATASTROPHE").color.a, 1);
+		Assert.Equal(0.5, Game.Title().color.a, 1);
 		Assert.Contains("Remaining: 0", Game.Texts());
 	}
 

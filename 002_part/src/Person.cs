@@ -137,8 +137,7 @@ public class Person : MonoBehaviour
 		
 		float dist = Vector3.Distance(transform.position, hero.transform.position);
 		
-		// Reads this person's own rigidbody, not the ship's.
-		bool heroIsMoving = rigidbody.velocity.sqrMagnitude > 1f;
+		bool heroIsMoving = hero.rigidbody.velocity.sqrMagnitude > 1f;
 		
 		if (dist < pickupDist || heroIsMoving && dist < flyingRescueDistanceFactor) {
 			

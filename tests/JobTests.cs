@@ -178,6 +178,12 @@ public class JobTests {
 		Assert.Contains("Teleport", AudioSource.played);
 		Assert.True(p.WasSaved());
 		Assert.True(p.myModel == null);
+		// A flying ship locks on from half as far again: 24 rather than 19.
+		Person far = Game.People()[1];
+		scene.ship.transform.position = far.transform.position + new Vector3(0, 0, -24);
+		scene.ship.rigidbody.velocity = new Vector3(5, 0, 0);
+		scene.Play("1");
+		Assert.True(far.beam.enabled);
 
 		scene.Play("1, q, l");
 		scene.Play("1");

@@ -139,7 +139,7 @@ public class Person : MonoBehaviour
 		
 		bool heroIsMoving = hero.rigidbody.velocity.sqrMagnitude > 1f;
 		
-		if (dist < pickupDist || heroIsMoving && dist < flyingRescueDistanceFactor) {
+		if (dist < pickupDist || heroIsMoving && dist < pickupDist * flyingRescueDistanceFactor) {
 			
 			 {
 				// Blip plays only on the frame the lock starts, while the timer is still zero.

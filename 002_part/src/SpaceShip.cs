@@ -160,9 +160,9 @@ public class SpaceShip : MonoBehaviour
         var quaternion = Quaternion.Euler(0.0f, vector3.y, 0.0f);
 		var DebugRotation = new Quaternion(transform.rotation.x,transform.rotation.y,transform.rotation.z,transform.rotation.w);
         transform.rotation = Quaternion.Slerp(transform.rotation, quaternion, Time.deltaTime * smooth);
-		// Yaw change this step scaled by maxCredibleRotation and clamped to -1..1 for engine tilt
-		// and glow.
-		return Mathf.Min(1,Mathf.Max(-1,(DebugRotation.eulerAngles.y-transform.rotation.eulerAngles.y) / maxCredibleRotation));
+		// Yaw change this step, wrapped to -180..180, scaled by maxCredibleRotation and clamped to
+		// -1..1 for engine tilt and glow.
+		return Mathf.Min(1,Mathf.Max(-1,Mathf.DeltaAngle(transform.rotation.eulerAngles.y, DebugRotation.eulerAngles.y) / maxCredibleRotation));
     }
 	
 	public Transform[] engines;

@@ -173,7 +173,7 @@ namespace UnityEngine {
 			return Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
 		}
 
-		static float DeltaAngle(float current, float target) {
+		public static float DeltaAngle(float current, float target) {
 			float delta = Repeat(target - current, 360);
 			return delta > 180 ? delta - 360 : delta;
 		}

@@ -265,7 +265,7 @@ public class SpaceShip : MonoBehaviour
 		
 		smoothedMotorChangeSoundValue = Mathf.Lerp(smoothedMotorChangeSoundValue, rotDiff, 0.1f);
 		
-		engineSound2.volume = 1f + Mathf.Clamp(soundShipForce * 0.3f, 0f, 0.3f);
+		engineSound2.volume = 0.7f + Mathf.Clamp(soundShipForce * 0.3f, 0f, 0.3f);
 		engineSound2.pitch = 0.8f + smoothedEngineSoundForce;
 		
     }

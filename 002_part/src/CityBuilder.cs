@@ -130,9 +130,8 @@ public class CityBuilder : MonoBehaviour {
 			Vector3 putHere = new Vector3((x+xStart) * cubeScale * gapScale, personHeight, (z+zStart) * cubeScale * gapScale);
 			Transform t =(Transform) Instantiate(person, putHere, Quaternion.identity );
 			t.LookAt(lookAt);
-			// Reverses the LookAt rotation so the person ends up facing a different way than the
-			// building centre.
-			t.rotation = Quaternion.Inverse(t.rotation);
+			// Turns the person round, so they face away from the building centre.
+			t.Rotate(0, 180, 0);
 			Person p = (Person) t.GetComponent(typeof(Person));
 			p.SetBuilding(b);
 			b.AddPerson(p);

@@ -40,6 +40,7 @@ public class ModifiedThirdPersonCamera : MonoBehaviour
             Debug.Log("Please assign a camera to the ThirdPersonCamera script.");
             // Disabling stops FixedUpdate and Update from running without a camera.
             enabled = false;
+            return;
         }
         Transform myTransform = transform;
         if (myTransform)

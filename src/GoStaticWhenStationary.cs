@@ -101,7 +101,7 @@ public class GoStaticWhenStationary : MonoBehaviour {
 			Quaternion.identity);
 		for (int i = 0; i < rubble.Count; i++) {
 			GoStaticWhenStationary x = (GoStaticWhenStationary)rubble[i];
-			MeshFilter mc = (MeshFilter) x.meshTransform.GetComponent<MeshFilter>();
+			MeshFilter mc = x.meshTransform.GetComponent<MeshFilter>();
 			meshes.Add(mc);
 			Destroy(x.meshTransform.gameObject);
 		}

@@ -14,7 +14,7 @@ public class HUDClock : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Quit if no GUIText
-		if (!(bool)guiText)
+		if (!guiText)
 		{
 			Debug.Log("HUDClock needs a GUIText component!");
 			enabled = false;

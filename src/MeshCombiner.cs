@@ -13,7 +13,7 @@ using System.Collections;
 public class MeshCombiner : MonoBehaviour {
 	
 	public static void MyCombineMeshes (ArrayList meshes, Transform baseObject) {
-		MeshFilter baseFilter = (MeshFilter)baseObject.transform.transform.GetComponent(typeof(MeshFilter));
+		MeshFilter baseFilter = (MeshFilter)baseObject.GetComponent(typeof(MeshFilter));
 		bool existingMesh = baseFilter.mesh != null;
 		// One extra slot holds the base object's own mesh.
 		int length = existingMesh ? meshes.Count + 1 : meshes.Count;
@@ -26,10 +26,9 @@ public class MeshCombiner : MonoBehaviour {
 			combine[i].transform = mc.transform.localToWorldMatrix;
 		}
 		if (existingMesh) {
-			MeshFilter mf = (MeshFilter)baseFilter.GetComponent(typeof(MeshFilter));
 			// i equals meshes.Count after the loop, so this fills the last slot.
-			combine[i].mesh = mf.sharedMesh;
-			combine[i].transform = mf.transform.localToWorldMatrix;
+			combine[i].mesh = baseFilter.sharedMesh;
+			combine[i].transform = baseFilter.transform.localToWorldMatrix;
 		}
 		
 		
@@ -42,6 +41,6 @@ public class MeshCombiner : MonoBehaviour {
 		
 		// baseObject takes over, may be a child object whith the mesh or a new cube
 		
-		((MeshRenderer)baseObject.transform.gameObject.GetComponent(typeof(MeshRenderer))).enabled = true;
+		((MeshRenderer)baseObject.GetComponent(typeof(MeshRenderer))).enabled = true;
 	}
 }

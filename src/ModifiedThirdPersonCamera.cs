@@ -42,9 +42,8 @@ public class ModifiedThirdPersonCamera : MonoBehaviour
             enabled = false;
             return;
         }
-        Transform myTransform = transform;
-        if (myTransform)
-            _target = myTransform;
+        if (transform)
+            _target = transform;
         centerOffset = new Vector3(0f, aboveDist, 0f);
         Cut(_target, centerOffset);
     }
@@ -69,15 +68,15 @@ public class ModifiedThirdPersonCamera : MonoBehaviour
             return;
 
         Vector3 centerPos = _target.position + centerOffset;
-        float xSpeed = turnLookerX.eulerAngles.y;
-        float currentAngle = cameraTransform.eulerAngles.y;
+        float targetYaw = turnLookerX.eulerAngles.y;
+        float currentYaw = cameraTransform.eulerAngles.y;
         // Yaw smooths toward turnLookerX over time, while pitch below closes a fixed 20% of the
         // remaining gap on each call.
-        currentAngle = Mathf.SmoothDampAngle(currentAngle, xSpeed, ref horizontalAngleVelocity, snapSmoothLag, snapMaxSpeed, Time.fixedDeltaTime);
-        float ySpeed = turnLookerY.eulerAngles.x;
-        float otherCurrentAngle = cameraTransform.eulerAngles.x;
-        otherCurrentAngle = Mathf.LerpAngle(otherCurrentAngle, ySpeed, verticleLerpAmount);
-        Quaternion rotation = Quaternion.Euler(otherCurrentAngle, currentAngle, 0f);
+        currentYaw = Mathf.SmoothDampAngle(currentYaw, targetYaw, ref horizontalAngleVelocity, snapSmoothLag, snapMaxSpeed, Time.fixedDeltaTime);
+        float targetPitch = turnLookerY.eulerAngles.x;
+        float currentPitch = cameraTransform.eulerAngles.x;
+        currentPitch = Mathf.LerpAngle(currentPitch, targetPitch, verticleLerpAmount);
+        Quaternion rotation = Quaternion.Euler(currentPitch, currentYaw, 0f);
 
         cameraTransform.position = centerPos;
         // Offset back along the view, e.g. no rotation puts the camera 7 units along -z from
@@ -126,7 +125,7 @@ public class ModifiedThirdPersonCamera : MonoBehaviour
 
         if (relativeCenter.x != 0)
         {
-            tRotation = Quaternion.LookRotation(new Vector3(relativeCenter.x, relativeCenter.y, relativeCenter.z));
+            tRotation = Quaternion.LookRotation(relativeCenter);
         }
         else
             tRotation = turnLookerX.rotation * turnLookerY.rotation;

@@ -156,13 +156,13 @@ public class SpaceShip : MonoBehaviour
 	
 	float AdjustRotation()
     {
-		var vector3 = lookObject.transform.rotation.eulerAngles;
-        var quaternion = Quaternion.Euler(0.0f, vector3.y, 0.0f);
-		var DebugRotation = new Quaternion(transform.rotation.x,transform.rotation.y,transform.rotation.z,transform.rotation.w);
-        transform.rotation = Quaternion.Slerp(transform.rotation, quaternion, Time.deltaTime * smooth);
+		var lookAngles = lookObject.transform.rotation.eulerAngles;
+        var lookYawRotation = Quaternion.Euler(0.0f, lookAngles.y, 0.0f);
+		var oldRotation = transform.rotation;
+        transform.rotation = Quaternion.Slerp(transform.rotation, lookYawRotation, Time.deltaTime * smooth);
 		// Yaw change this step, wrapped to -180..180, scaled by maxCredibleRotation and clamped to
 		// -1..1 for engine tilt and glow.
-		return Mathf.Min(1,Mathf.Max(-1,Mathf.DeltaAngle(transform.rotation.eulerAngles.y, DebugRotation.eulerAngles.y) / maxCredibleRotation));
+		return Mathf.Min(1,Mathf.Max(-1,Mathf.DeltaAngle(transform.rotation.eulerAngles.y, oldRotation.eulerAngles.y) / maxCredibleRotation));
     }
 	
 	public Transform[] engines;

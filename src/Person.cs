@@ -14,7 +14,7 @@ public class Person : MonoBehaviour
 	static float flyingRescueDistanceFactor = 1.5f;
 	static SpaceShip hero;
 	float pickupTimer = 0;
-	float rescuedTime = 0;
+	float disappearedTime = 0;
 	public AudioClip blip;
 	public Color defaultColor;
 	public Color fullColor;
@@ -52,12 +52,11 @@ public class Person : MonoBehaviour
 		
 	public bool RecentlyInactive() {
 		
-		// rescuedTime also records time of death, set in Disappear for both outcomes.
-		if (state == PersonState.Rescued && rescuedTime + recentRescueTime > Time.time) {
+		if (state == PersonState.Rescued && disappearedTime + recentRescueTime > Time.time) {
 			
 			return true;
 			
-		} else if (state == PersonState.Dead && rescuedTime + recentDeathTime > Time.time) {
+		} else if (state == PersonState.Dead && disappearedTime + recentDeathTime > Time.time) {
 			
 			return true;
 			
@@ -71,11 +70,11 @@ public class Person : MonoBehaviour
 		if (state == PersonState.Rescued) {
 			
 			// Fades from 1 to 0 after the event; a rescue 1.5s ago gives 1 - 1.5/3 = 0.5.
-			return Mathf.Clamp(1f - (Time.time - rescuedTime)/recentRescueTime, 0, 1f);
+			return Mathf.Clamp(1f - (Time.time - disappearedTime)/recentRescueTime, 0, 1f);
 			
 		} else if (state == PersonState.Dead) {
 			
-			return Mathf.Clamp(1f - (Time.time - rescuedTime)/recentDeathTime, 0, 1f);
+			return Mathf.Clamp(1f - (Time.time - disappearedTime)/recentDeathTime, 0, 1f);
 			
 		} else {
 			
@@ -121,7 +120,7 @@ public class Person : MonoBehaviour
 		if(state != PersonState.Alive)
 		{
 			// Keeps the beam following the ship for one second after a rescue, then removes it.
-			if (state == PersonState.Rescued && Time.time - rescuedTime < beamPersistAfterRescueTime) {
+			if (state == PersonState.Rescued && Time.time - disappearedTime < beamPersistAfterRescueTime) {
 				
 				beam.SetPosition(1, hero.transform.position);
 			} else {
@@ -241,7 +240,7 @@ public class Person : MonoBehaviour
 	void Disappear() {
 		
 		// Shared by death and rescue, so this timestamp drives Recentness for both.
-		rescuedTime = Time.time;
+		disappearedTime = Time.time;
 		
 		Destroy (rigidbody);
 		Destroy (myModel);

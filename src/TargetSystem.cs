@@ -61,7 +61,7 @@ public class TargetSystem : MonoBehaviour {
 		bool atRisk = p.AtRisk();
 		
 		var diff = p.transform.position - transform.position;
-		var dist2 = diff.magnitude;
+		var dist = diff.magnitude;
 		
 		
 		bool showOffScreen;
@@ -76,7 +76,7 @@ public class TargetSystem : MonoBehaviour {
 				icon = personIconReady;
 				GUI.color = atRisk? badColor : normalColor;
 				showOffScreen = true;
-				size = Mathf.Max(0.1f, 1 - dist2/300) * 0.9f;
+				size = Mathf.Max(0.1f, 1 - dist/300) * 0.9f;
 				
 				// Bar shows the building's remaining life only for at-risk people.
 				alpha = atRisk? p.GetAlertStatus() : 0;
@@ -87,7 +87,7 @@ public class TargetSystem : MonoBehaviour {
 				GUI.color = badColor;
 				showOffScreen = true;
 				icon = PersonIconSerious;
-				size = Mathf.Max(0.3f, 1 - dist2/200);
+				size = Mathf.Max(0.3f, 1 - dist/200);
 				alpha = p.GetAlertStatus();
 				
 				
@@ -95,7 +95,7 @@ public class TargetSystem : MonoBehaviour {
 			
 			showOffScreen = false;
 			icon = PersonIconNormal;
-			size = Mathf.Max(0.1f, 1 - dist2/300) * 0.7f;
+			size = Mathf.Max(0.1f, 1 - dist/300) * 0.7f;
 			
 			GUI.color = new Color(normalColor.r, normalColor.g, normalColor.b, size);
 			
@@ -114,7 +114,7 @@ public class TargetSystem : MonoBehaviour {
 		if (p.RecentlyInactive()) {
 			
 			desiredAlpha = p.Recentness();
-			size = Mathf.Clamp(1 - dist2/200, 0.4f, 1);
+			size = Mathf.Clamp(1 - dist/200, 0.4f, 1);
 			
 			if (p.WasSaved()) {
 			
@@ -127,7 +127,7 @@ public class TargetSystem : MonoBehaviour {
 			
 		} else if (ship.IsGameOver()) {
 			
-			size = Mathf.Max(0.3f, 1 - dist2/200);
+			size = Mathf.Max(0.3f, 1 - dist/200);
 			desiredAlpha = Mathf.Max(0.6f, size);
 			size *= 0.5f;
 			
@@ -158,7 +158,7 @@ public class TargetSystem : MonoBehaviour {
 		
 	}
 		
-			drawIcon(p.transform, showOffScreen, dist2, icon, size, alpha);
+			drawIcon(p.transform, showOffScreen, dist, icon, size, alpha);
 	
 	}
 	
